@@ -157,6 +157,7 @@ public class GameTypeController : Manager {
 	private void OnGUI () {
 		switch(state){
 		case GameTypeState.running:
+		{
 			Player winner = null;
 			if (gameTypes[currentGameTypeId].maxTime > 0){
 				// Find player with highest points
@@ -204,6 +205,7 @@ public class GameTypeController : Manager {
 				}
 			}
 			break;
+		}
 		case GameTypeState.ending:// puase for endWaitTime seconds and blink in middle of screen
 			if (scoreboard != null){
 				scoreboard.SetText("WINNER!!! <color=" + Helper.RgbToHtml(winner.color) + ">" + winner.playerId + "</color>");

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
 /// This rocket homes against the target
@@ -11,6 +12,15 @@ public class HomingRocket : Projectile {
 	public Character targetCharacter;
 	/// <summary>If rocket reaches and gets under this height, destroy it</summary>
 	public float minHeight = 0f;
+
+	/// <summary>Weapon.Fire sends Start each time the pooled rocket is fired: it homes against the
+	/// character closest to its creator</summary>
+	private void Start () {
+		targetCharacter = null;
+		if (creatorCharacter == null) return;
+		List<Character> closest = Managers.aiManager.FindClosestCharacter(creatorCharacter);
+		if (closest.Count > 0) targetCharacter = closest[0];
+	}
 
 	/// <summary>Called once per frame, after Update()</summary>
 	private void LateUpdate () {
