@@ -284,6 +284,9 @@ public class SceneControl : MonoBehaviour
 		Managers.gameManager.DestroyRootGameObjects();
 		Managers.sfxManager.StopAllSfx(); //NOTE: Destorying GameLevel should destory all SFX under it, but just to be sure!
 		Managers.gameManager.state = GameState.menu;
+		// The menu takes back its selectors now, while the level's characters still stand until the
+		// frame ends; the menu then makes each player a new character at its own selector.
+		Managers.menuManager.Hide(true);
 	}
 
 	/// <summary>

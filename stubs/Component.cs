@@ -59,7 +59,7 @@ namespace UnityEngine
 		{
 			Coroutine co = new Coroutine(routine);
 			coroutines.Add(co);
-			co.Step(this);
+			co.Step();
 			return co;
 		}
 
@@ -92,7 +92,7 @@ namespace UnityEngine
 		internal bool done;
 		internal Coroutine(IEnumerator routine) { this.routine = routine; }
 
-		internal void Step(MonoBehaviour owner)
+		internal void Step()
 		{
 			if (done || steppedFrame == Time.frameCount) return;
 			if (waitFor != null && !waitFor.done) return;

@@ -1,6 +1,4 @@
 // Stands in for the engine's player loop: scenes, prefabs, object lifecycle, messages and the frame; the host drives it.
-// Uses from the other stand-in files: Physics.DispatchContacts/ResetContacts, LayerMask.SetLayerName/ResetLayerNames,
-// Screen.Reset, Camera.main, Physics.Raycast(Ray, out RaycastHit), Transform.children.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,10 +51,10 @@ namespace UnityEngine
 				Send(b, "Update", null);
 			}
 			foreach (MonoBehaviour b in Live())
-				foreach (Coroutine co in b.coroutines.ToArray())
+				if (b.coroutines.Count > 0) foreach (Coroutine co in b.coroutines.ToArray())
 				{
 					if (b.destroyed) break;
-					co.Step(b);
+					co.Step();
 					if (co.done) b.coroutines.Remove(co);
 				}
 			foreach (MonoBehaviour b in Live()) if (Runs(b) && b.started) Send(b, "LateUpdate", null);
@@ -74,7 +72,7 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 				{
 					TextMesh tm = c as TextMesh;
-					if (tm != null) lines.Add("text " + go.name + ": " + tm.text);
+					if (tm != null) lines.Add("text " + go.name + ": " + tm.text.Replace("\n", "\\n"));
 				}
 			}
 			lines.AddRange(GUI.record);
