@@ -72,10 +72,12 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 				{
 					TextMesh tm = c as TextMesh;
-					if (tm != null) lines.Add("text " + go.name + ": " + tm.text.Replace("\n", "\\n"));
+					if (tm != null) lines.Add("text " + go.name + ": " + tm.text);
 				}
 			}
 			lines.AddRange(GUI.record);
+			// One line each: a text's own line breaks are shown as \n.
+			for (int i = 0; i < lines.Count; i++) lines[i] = lines[i].Replace("\n", "\\n");
 			return lines;
 		}
 

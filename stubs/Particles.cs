@@ -36,13 +36,14 @@ namespace UnityEngine
 				if (p.lifetime <= 0) particles.RemoveAt(i); else particles[i] = p;
 			}
 			if (!playing) return;
-			float emitting = dt;
-			if (!loop && Time.time - playStart >= duration) { emitting = Math.Max(0, duration - (Time.time - dt - playStart)); playing = false; }
+			float emitting = dt, aged = 0;
+			// A burst that ended before now: its particles have aged since it stopped.
+			if (!loop && Time.time - playStart >= duration) { emitting = Math.Max(0, duration - (Time.time - dt - playStart)); aged = Time.time - playStart - duration; playing = false; }
 			if (!enableEmission || emissionRate <= 0) return;
 			toEmit += emissionRate * emitting;
 			int n = (int)toEmit;
 			toEmit -= n;
-			for (int i = 0; i < n; i++) Emit(transform.position, Vector3.zero, startSize, startLifetime, startColor);
+			for (int i = 0; i < n; i++) Emit(transform.position, Vector3.zero, startSize, startLifetime - aged, startColor);
 		}
 
 		public bool isPlaying { get { Sync(); return playing; } }
