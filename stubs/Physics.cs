@@ -177,7 +177,6 @@ namespace UnityEngine
 		public float mass = 1f;
 		public float drag;
 		public bool isKinematic;
-		public bool useGravity = true;
 		public bool detectCollisions = true;
 		public RigidbodyConstraints constraints = RigidbodyConstraints.None;
 

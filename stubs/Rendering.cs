@@ -119,7 +119,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { bool b; return bools.TryGetValue(name, out b) && b; }
 	}
 
 	public sealed class AnimationClip : Object { }
