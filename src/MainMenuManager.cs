@@ -211,7 +211,7 @@ public class MainMenuManager : Manager
 
 		for (int c = 0; c < Managers.playerManager.players.Count; c++ )
 		{
-			if (p > Managers.playerManager.players.Count - 1)
+			if (p > playerSelectors.Length - 1)
 			{
 				break;
 			}

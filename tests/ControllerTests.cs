@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using LitJson;
 using UnityEngine;
@@ -23,6 +24,26 @@ public class ControllerTests : JobTest
 
 		Unplug(XBoxPad);
 		Frames(60);
+		Assert.Empty(Managers.controllerManager.controllers);
+		Assert.Null(Player1.GetController());
+		Assert.NotNull(Player1.character.ai);
+	}
+
+	[Fact]
+	public void APadUnpluggedInALevelWithTheBossLeavesItsCharacterToTheAI()
+	{
+		JoinAndPlayLevel();
+		// Four seats and the boss's player.
+		Assert.Equal(5, Managers.playerManager.players.Count);
+		List<string> errors = new List<string>();
+		Application.RegisterLogCallback(delegate (string text, string stack, LogType type)
+		{
+			if (type == LogType.Error) errors.Add(text);
+		});
+
+		Unplug(XBoxPad);
+		Frames(60);
+		Assert.Empty(errors);
 		Assert.Empty(Managers.controllerManager.controllers);
 		Assert.Null(Player1.GetController());
 		Assert.NotNull(Player1.character.ai);
