@@ -575,7 +575,7 @@ public class Character : MonoBehaviour
 			SetState(PlayerState.idle, true);
 			if(Managers.gameTypeController.winner.character == this)
 			{
-				if(! levelBoss) aniComp.SetBool("Jump", true);
+				if(! levelBoss && aniComp != null) aniComp.SetBool("Jump", true);
 			}
 			return;
 		}
@@ -821,6 +821,12 @@ public class Character : MonoBehaviour
 	
 	public void SwitchWeapon(int newId)
 	{
+		// Without weapons no id is held.
+		if(weapons.Count == 0)
+		{
+			activeWeaponId = -1;
+			return;
+		}
 		// Wrapping lets input step past either end of the list; stepping from 0 by -1 lands on the
 		// last weapon.
 		newId = Mathf.RoundToInt(Mathf.Repeat(newId, weapons.Count));

@@ -188,7 +188,7 @@ public class GameTypeController : Manager {
 			}
 			if (gameTypes[currentGameTypeId].maxKills > 0){
 				// In kill games a player needs at least one kill to lead; earlier players win
-				// ties.
+				// ties. Until someone has a kill, a time limit's leader stays the winner.
 				winner = null;// find highest score
 				for (int i = 0; i < Managers.playerManager.players.Count; i++){
 					if (Managers.playerManager.players[i].character.numOfKills < 1) continue;
@@ -198,7 +198,7 @@ public class GameTypeController : Manager {
 						winner = Managers.playerManager.players[i];
 					}
 				}
-				this.winner = winner;
+				if (winner != null) this.winner = winner;
 				if (winner != null){
 					if (scoreboard != null)
 						scoreboard.SetText("Kills: " + winner.character.numOfKills + " / " + gameTypes[currentGameTypeId].maxKills + " <color=" + Helper.RgbToHtml(winner.color) + ">(" + winner.character.name + ")</color>");

@@ -37,11 +37,14 @@ public class Scoreboard : MonoBehaviour
 	public void RemoveState(ScoreboardState state)
 	{
 		states.Remove(state);
+		// A blink that ends in its hidden phase shows the text again.
+		if (state == ScoreboardState.blink && scoreboardText != null) scoreboardText.gameObject.SetActive(true);
 	}
 
 	public void RemoveAllStates()
 	{
 		states.Clear();
+		if (scoreboardText != null) scoreboardText.gameObject.SetActive(true);
 	}
 	
 	// Update is called once per frame

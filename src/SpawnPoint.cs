@@ -23,14 +23,12 @@ public class SpawnPoint : MonoBehaviour {
 	
 	void Start () {
 		foreach(MeshRenderer mesh in toColorMeshes){
-			// Returning here rather than skipping leaves the remaining meshes on their shared
-			// material.
-			if(mesh == null){ return; }
-			if(mesh.material == null){ return; }
+			if(mesh == null){ continue; }
+			if(mesh.sharedMaterial == null){ continue; }
 			// Each spawn point gets its own material copy so tinting one does not recolour every
-			// object sharing the material.
-			mesh.material = Instantiate(mesh.material) as Material;
-			mesh.material.color = defaultColor;
+			// object sharing the material; the shared one is read, so no second copy is made.
+			mesh.material = Instantiate(mesh.sharedMaterial) as Material;
+			mesh.sharedMaterial.color = defaultColor;
 		}			
 	}
 	
@@ -68,8 +66,8 @@ public class SpawnPoint : MonoBehaviour {
 	public void ColorMeshes(Color color, bool respawning = false){
 		lastSetColor = color;
 		foreach(MeshRenderer mesh in toColorMeshes){
-			if(mesh == null){ return; }
-			if(mesh.material == null){ return; }
+			if(mesh == null){ continue; }
+			if(mesh.material == null){ continue; }
 			mesh.material.color = color;
 			nextColorFadeTime = Time.time + colorFadeTime;
 		}

@@ -234,6 +234,7 @@ public class Weapon : MonoBehaviour {
 							particlesFixer[i].size = 0;
 							particlesFixer[i].velocity = Vector3.zero;
 						}
+						weaponParticle.particleSystem.SetParticles(particlesFixer, numOfParticles);
 					}
 				}
 				

@@ -97,6 +97,14 @@ namespace UnityEngine
 			return n;
 		}
 
+		// The system's particles become the first size of the buffer.
+		public void SetParticles(Particle[] buffer, int size)
+		{
+			Sync();
+			particles.Clear();
+			for (int i = 0; i < size; i++) particles.Add(buffer[i]);
+		}
+
 		List<ParticleSystem> Children()
 		{
 			List<ParticleSystem> list = new List<ParticleSystem>();

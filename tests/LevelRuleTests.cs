@@ -67,6 +67,10 @@ public class LevelRuleTests : GameTest
 		Frames(2);
 		Assert.Empty(character.weapons);
 		Assert.Null(character.GetCurrentWeapon());
+		// Unarmed, it holds no weapon id, and the switch stick leaves it so.
+		Assert.Equal(-1, character.activeWeaponId);
+		character.SwitchWeapon(1);
+		Assert.Equal(-1, character.activeWeaponId);
 	}
 
 	[Fact]
@@ -148,6 +152,28 @@ public class LevelRuleTests : GameTest
 		Frames(31);
 		Assert.Equal(GameTypeState.ending, gameType.state);
 		Assert.Same(players[1], gameType.winner);
+	}
+
+	[Fact]
+	public void BothLimitsOutOfTimeWithoutAKillGoToTheBestScoreAndTheBlinkEndsShown()
+	{
+		PlayLevel(1);
+		GameTypeController gameType = Managers.gameTypeController;
+		Scoreboard board = GameObject.Find("Scoreboard").GetComponent<Scoreboard>();
+		board.AddState(ScoreboardState.blink);
+		Frames(1);
+		Assert.False(board.scoreboardText.gameObject.activeSelf);
+		board.RemoveState(ScoreboardState.blink);
+		Assert.True(board.scoreboardText.gameObject.activeSelf);
+
+		// A kill limit as well, as game types have by default; time runs out before any kill.
+		gameType.gameTypes[1].maxKills = 50;
+		players[0].character.numOfDeaths = 1;
+		gameType.gameTypes[1].startTime -= 61;
+		Frames(31);
+		Assert.Equal(GameTypeState.ending, gameType.state);
+		Assert.Same(players[1], gameType.winner);
+		Assert.Contains("WINNER!!! <color=#0000ff>player2</color>", board.scoreboardText.text);
 	}
 
 	[Fact]
