@@ -130,9 +130,8 @@ public class DomeLightDirection : MonoBehaviour
 
         Vector3 direction;
         
-        // skyAndGroundColors is used without a null check, but Init allows a target that lacks
-        // that component.
-        if (skyAndGroundColors.directionalOnly)
+        // A target without DomeLightSkyAndGroundColors is taken as a point light.
+        if (skyAndGroundColors != null && skyAndGroundColors.directionalOnly)
         {
             direction = target.forward;
             if (skyAndGroundColors.invertDirectional)

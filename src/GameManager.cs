@@ -58,7 +58,8 @@ public class GameManager : Manager {
 			vol = 100;
 			PlayerPrefs.SetFloat("Sound volume", 100);
 		}
-		AudioListener.volume = vol;
+		// The stored volume is on a 0 to 100 scale; the listener takes 0 to 1.
+		AudioListener.volume = vol / 100f;
 
 		musicVolume = PlayerPrefs.GetFloat("Music volume", -1);
 		if (musicVolume == -1){

@@ -32,6 +32,8 @@ public class LightningBolt : Projectile {
 
 	// Use this for initialization
 	private void Start () {
+		// Start is sent again on each reuse from the pool, so a reused bolt finds its target anew.
+		running = false;
 		pSystem = particleSystem;
 		if (pSystem == null){
 			pSystem = gameObject.AddComponent<ParticleSystem>();

@@ -58,7 +58,7 @@ public class LightningBoltEffect : MonoBehaviour
         pSystem.Clear();
         for (int i = 0; i < numParticles; i++)
         {
-            Vector3 position = Vector3.Lerp(Vector3.zero, target.localPosition, (float)i/numParticles);
+            Vector3 position = Vector3.Lerp(Vector3.zero, transform.InverseTransformPoint(target.position), (float)i/numParticles);
             Vector3 offset = new Vector3(noise.Noise(timeX + position.x, timeX + position.y, timeX + position.z),noise.Noise(timeY + position.x, timeY + position.y, timeY + position.z),noise.Noise(timeZ + position.x, timeZ + position.y, timeZ + position.z));
             // The offset grows along the bolt: the first particle stays at the origin, and with
             // 100 particles the last moves 0.99 of the full noise offset.

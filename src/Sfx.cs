@@ -110,8 +110,8 @@ public class Sfx : MonoBehaviour
 		float panning = GetScenePanning();
 		float vol = GetSceneVolume();
 		
-		// For a single type, the clip plays only if its source has already been assigned.
-		if (type == SfxPlayType.both || (type == SfxPlayType.start && startAudioSource != null))
+		// For a single type or 'all', a clip plays only if its source has already been assigned.
+		if (type == SfxPlayType.both || ((type == SfxPlayType.start || type == SfxPlayType.all) && startAudioSource != null))
 		{
 			startAudioSource.clip = startAudioClip;
 			startAudioSource.volume = startAudioVolume * vol;
@@ -121,16 +121,17 @@ public class Sfx : MonoBehaviour
 			else startAudioSource.pitch = 1.0f;
 			startAudioSource.Play();
 		}
-		if (type == SfxPlayType.both || (type == SfxPlayType.updating && updateAudioSource != null))
+		if (type == SfxPlayType.both || ((type == SfxPlayType.updating || type == SfxPlayType.all) && updateAudioSource != null))
 		{
 			updateAudioSource.clip = updateAudioClip;
+			updateAudioSource.loop = loopUpdateClip;
 			updateAudioSource.volume = updatingAudioVolume * vol;
 			updateAudioSource.pan = panning;
 			if (updateRandomPitchShift != 0) updateAudioSource.pitch = 1.0f + (UnityEngine.Random.value - 0.5f) * 2 * updateRandomPitchShift;
 			else updateAudioSource.pitch = 1.0f;
 			updateAudioSource.Play();
 		}
-		if (type == SfxPlayType.both || (type == SfxPlayType.destroy && destroyAudioSource != null))
+		if (type == SfxPlayType.both || ((type == SfxPlayType.destroy || type == SfxPlayType.all) && destroyAudioSource != null))
 		{
 			destroyAudioSource.clip = destroyAudioClip;
 			destroyAudioSource.volume = destroyAudioVolume * vol;

@@ -203,11 +203,12 @@ public class SfxManager : Manager {
 	}
 		
 	/// <summary>
-	/// Resets volume, clip and loop so the next user starts from a clean source. Calling this twice
-	/// for one source adds it to the free list twice.
+	/// Resets volume, clip and loop so the next user starts from a clean source. A source already in
+	/// the free list, such as one reclaimed while its Sfx still held it, is not added again.
 	/// </summary>
 	public void FreedSource (AudioSource aSource){
 		if(aSource == null){ return; }
+		if(freeSources.Contains(aSource)){ return; }
 		if(aSource.isPlaying){
 			aSource.Stop();
 		}

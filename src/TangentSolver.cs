@@ -60,9 +60,10 @@ public static class TangentSolver
             float t1 = w2.y - w1.y;
             float t2 = w3.y - w1.y;
  
-            // A triangle whose UVs are collinear or repeated gives a zero determinant here, so r
-            // becomes infinite and the results for that triangle are not finite.
-            float r = 1.0f / (s1 * t2 - s2 * t1);
+            // A triangle whose UVs are collinear or repeated gives a zero determinant here; it has
+            // no tangent direction and adds nothing.
+            float determinant = s1 * t2 - s2 * t1;
+            float r = (determinant == 0.0f) ? 0.0f : 1.0f / determinant;
  
             Vector3 sdir = new Vector3((t2 * x1 - t1 * x2) * r, (t2 * y1 - t1 * y2) * r,(t2 * z1 - t1 * z2) * r);
             Vector3 tdir = new Vector3((s1 * x2 - s2 * x1) * r, (s1 * y2 - s2 * y1) * r, (s1 * z2 - s2 * z1) * r);

@@ -246,6 +246,20 @@ public class LevelTests : JobTest
 		Assert.Equal(19, character.GetCurrentWeapon().ammo);
 		// A point of damage each frame that it crosses the boss.
 		Assert.InRange(Boss.health, 285, 295);
+
+		// A switch hides the bolt; turned away from the boss, the reused bolt finds its new target.
+		Input.SetKey(Button(1, 0), false);
+		Frames(2);
+		character.AddWeapon(WeaponType.Flamethrower);
+		Frames(2);
+		character.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, 1));
+		character.SwitchWeapon(0);
+		Frames(40);
+		float health = Boss.health;
+		Input.SetKey(Button(1, 0), true);
+		Frames(12);
+		Assert.Same(bolt, Found<LightningBolt>()[0]);
+		Assert.Equal(health, Boss.health);
 	}
 
 	[Fact]

@@ -253,6 +253,36 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void SfxPlaysAllItsClipsLoopsItsUpdateClipAndIsFreedOnce()
+	{
+		StartGame(XBoxPad);
+		Frames(65);
+		SfxManager pool = Managers.sfxManager;
+		Sfx all = new GameObject("All").AddComponent<Sfx>();
+		all.enableOnStart = false;
+		all.startAudioClip = new AudioClip("Start", 10);
+		all.updateAudioClip = new AudioClip("Update", 10);
+		all.destroyAudioClip = new AudioClip("Destroy", 10);
+		Sfx beep = new GameObject("Beep").AddComponent<Sfx>();
+		beep.startAudioClip = new AudioClip("Beep", 10);
+		Frames(1);
+		pool.QueueSfx(SfxPlayType.all, all);
+		Assert.True(all.IsPlayingStartAudio() && all.IsPlayingUpdateAudio() && all.IsPlayingDestroyAudio());
+
+		// Stopping everything reclaims the sources the effects still hold; each is listed once.
+		pool.StopAllSfx();
+		Frames(2);
+		Assert.Null(beep.startAudioSource);
+		Assert.Equal(pool.maxAudioSources, pool.freeSources.Count);
+
+		Sfx loop = new GameObject("Loop").AddComponent<Sfx>();
+		loop.updateAudioClip = new AudioClip("Hum", 0.1f);
+		loop.loopUpdateClip = true;
+		Frames(30);
+		Assert.True(loop.IsPlayingUpdateAudio());
+	}
+
+	[Fact]
 	public void LogPastItsMaximumLengthResets()
 	{
 		StartGame(XBoxPad);

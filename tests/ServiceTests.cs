@@ -133,6 +133,15 @@ public class ServiceTests : JobTest
 		dome.transform.position = new Vector3(10, 0, 10);
 		Frames(1);
 		Assert.Equal(-1, mat.GetFloat("_SkyDirectionZ"), 3);
+
+		// A target without sky and ground colours is taken as a point light.
+		GameObject plain = new GameObject("Plain Light");
+		plain.transform.position = new Vector3(0, 10, 0);
+		GameObject other = new GameObject("Other Lit");
+		other.AddComponent<MeshRenderer>().material = new Material(new Shader("Dome", "_SkyDirectionX", "_SkyDirectionY", "_SkyDirectionZ"));
+		other.AddComponent<DomeLightDirection>().target = plain.transform;
+		Frames(1);
+		Assert.Equal(1, other.renderer.material.GetFloat("_SkyDirectionY"), 3);
 	}
 
 	[Fact]
@@ -144,6 +153,12 @@ public class ServiceTests : JobTest
 		Assert.Equal(50, bolt.GetParticles(particles));
 		Assert.Equal(Vector3.zero, particles[0].position);
 		// The last one near the target, 16 m along x, off by the noise at most.
+		Assert.InRange(particles[49].position.x, 14.5f, 16.5f);
+
+		// The same with the target elsewhere in the hierarchy.
+		GameObject.Find("Bolt Target").transform.parent = GameObject.Find("Level 01").transform;
+		Frames(1);
+		bolt.GetParticles(particles);
 		Assert.InRange(particles[49].position.x, 14.5f, 16.5f);
 	}
 
@@ -203,13 +218,14 @@ public class ServiceTests : JobTest
 	public void TangentSolverGivesAQuadTangentsAlongItsU()
 	{
 		Mesh quad = new Mesh();
-		quad.vertices = new Vector3[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) };
-		quad.normals = new Vector3[] { -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward };
-		quad.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) };
-		quad.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
+		quad.vertices = new Vector3[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0), new Vector3(0.5f, -1, 0) };
+		quad.normals = new Vector3[] { -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward, -Vector3.forward };
+		// The fifth vertex's UV lies on the line of the first two: a triangle with no u or v direction.
+		quad.uv = new Vector2[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1), new Vector2(0.5f, 0) };
+		quad.triangles = new int[] { 0, 2, 1, 2, 3, 1, 0, 1, 4 };
 		TangentSolver.Solver(quad);
-		Assert.Equal(4, quad.tangents.Length);
+		Assert.Equal(5, quad.tangents.Length);
 		// Along u; w turns cross(normal, tangent) along v.
-		foreach (Vector4 tangent in quad.tangents) Assert.Equal(new Vector4(1, 0, 0, -1), tangent);
+		for (int i = 0; i < 4; i++) Assert.Equal(new Vector4(1, 0, 0, -1), quad.tangents[i]);
 	}
 }
