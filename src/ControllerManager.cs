@@ -7,8 +7,8 @@ using System.Collections.Generic;
 public class ControllerManager : Manager 
 {
 	/// <summary>
-	/// controllerId of an entry added after startup is the list count at that moment; removing a
-	/// pad shifts higher ids down by one.
+	/// controllerId of an entry added after startup is its index among the joystick names; removing
+	/// a pad shifts higher ids down by one.
 	/// </summary>
 	public List<Controller> controllers;
 
@@ -24,6 +24,8 @@ public class ControllerManager : Manager
 	public TextAsset[] preInstallControllersLINUX;
 
 	public int controllerToMapId;
+
+	bool quitting;
 
 	public override void Awake2() 
 	{
@@ -121,7 +123,9 @@ public class ControllerManager : Manager
 	void OnApplicationQuit() 
 	{
 		// Quitting is held back so every client gets a disconnect notice; then the quit is issued
-		// again.
+		// again, and that second quit goes through.
+		if(quitting) return;
+		quitting = true;
 		Application.CancelQuit();
 
 		foreach(NetworkPlayer player in Network.connections) 
@@ -352,7 +356,8 @@ public class ControllerManager : Manager
 				
 			Controller newGameController = new Controller();
 			newGameController.name = newJoystickName;
-			newGameController.controllerId = controllers.Count;
+			// The joystick's own number, which networked controllers in the list do not share.
+			newGameController.controllerId = System.Array.IndexOf(joystickNames, newJoystickName);
 			if(newGameController.Init())
 			{
 				controllers.Add(newGameController);
@@ -446,7 +451,7 @@ public class ControllerManager : Manager
 			if(Managers.gameManager.state == GameState.inGameMenu)
 			{
 				// The in-game menu closes only if its owner is the player who lost the pad.
-				if(Managers.menuManager.inGameMenuPlayer.GetController() == controller)
+				if(Managers.menuManager.inGameMenuPlayer == playerWithRemovedController)
 				{
 					Managers.menuManager.CloseInGameMenu();
 					Managers.gameManager.state = GameState.game;
@@ -454,13 +459,15 @@ public class ControllerManager : Manager
 			}
 			
 			controllers.Remove(controller);
+			// The next controller has moved into this index.
+			i--;
 		}
 	}
 
 	/// <summary>
-	/// Reads every file in the mapping folder; each must be JSON with controllerName and uid keys.
-	/// When both arguments are "ALL CONTROLLERS", every map is returned. Otherwise a map matches on
-	/// name or uid.
+	/// Reads every file in the mapping folder; files that are not JSON are skipped, and each JSON
+	/// file must have controllerName and uid keys. When both arguments are "ALL CONTROLLERS", every
+	/// map is returned. Otherwise a map matches on name or uid.
 	/// </summary>
 	public List<ControllerMapper.JsonExportMap> CheckForControllerMappings(string controllerName, string uid)
 	{
@@ -481,7 +488,16 @@ public class ControllerManager : Manager
 		foreach(string file in filePaths)
 		{
 			string inputText = System.IO.File.ReadAllText(file);
-			JsonData dataVal = JsonMapper.ToObject(inputText);
+			JsonData dataVal;
+			try
+			{
+				dataVal = JsonMapper.ToObject(inputText);
+			}
+			catch(JsonException)
+			{
+				// A file that is not JSON is no mapping.
+				continue;
+			}
 			
 			if(controllerName == "ALL CONTROLLERS" && uid == "ALL CONTROLLERS")
 			{
@@ -684,7 +700,15 @@ public class ControllerManager : Manager
 			foreach(string file in hddFilePaths)
 			{
 				string inputText = System.IO.File.ReadAllText(file);
-				ControllerMapper.JsonExportMap hddMap = JsonMapper.ToObject<ControllerMapper.JsonExportMap>(inputText);
+				ControllerMapper.JsonExportMap hddMap;
+				try
+				{
+					hddMap = JsonMapper.ToObject<ControllerMapper.JsonExportMap>(inputText);
+				}
+				catch(JsonException)
+				{
+					continue;
+				}
 				if(hddMap.controllerName == exportMap.controllerName)
 				{
 					alreadyExists = true;

@@ -874,13 +874,13 @@ public class ControllerMapper : MonoBehaviour
         controllerFullName = map.controllerName;
         uid = map.uid;
         controllerId = -1;
-        // controllerId is found by name in the manager's controller list, not in the joystick name
-        // list that Start uses.
+        // controllerId is the joystick id of the first controller in the manager's list with the
+        // mapping's name.
         for (int i = 0; i < Managers.controllerManager.controllers.Count; i++)
         {
             if (Managers.controllerManager.controllers[i].name == map.controllerName)
             {
-                controllerId = i;
+                controllerId = Managers.controllerManager.controllers[i].controllerId;
                 break;
             }
         }

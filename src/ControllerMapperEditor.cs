@@ -58,9 +58,16 @@ public class ControllerMapperEditor : MonoBehaviour
             // Read file
             string fileContents = File.ReadAllText(fileName);
 
-            // Every file in the folder is parsed as a mapping; a file that is not a valid mapping
-            // makes LitJson throw and stops the load.
-            ControllerMapper.JsonExportMap mapping = LitJson.JsonMapper.ToObject<ControllerMapper.JsonExportMap>(fileContents);
+            // Every file in the folder is parsed as a mapping; a file that is not JSON is left out.
+            ControllerMapper.JsonExportMap mapping;
+            try
+            {
+                mapping = LitJson.JsonMapper.ToObject<ControllerMapper.JsonExportMap>(fileContents);
+            }
+            catch (JsonException)
+            {
+                continue;
+            }
 
             mappings.Add(mapping);
         }
@@ -164,8 +171,10 @@ public class ControllerMapperEditor : MonoBehaviour
                 Managers.gameManager.state = GameState.menu;
             }
 
-            if (controller.fire)
+            if (controller.fire && mappings.Count > 0)
             {
+                // Stick input in this frame may have moved the selection past the end of the list.
+                currentlySelectedId = Mathf.Clamp(currentlySelectedId, 0, mappings.Count - 1);
                 bool connectedController = false;
                 for (int j = 0; j < Managers.controllerManager.controllers.Count; j++)
                 {
@@ -191,8 +200,9 @@ public class ControllerMapperEditor : MonoBehaviour
             }
 
             // delete button
-            if (controller.ouya_U)
+            if (controller.ouya_U && mappings.Count > 0)
             {
+                currentlySelectedId = Mathf.Clamp(currentlySelectedId, 0, mappings.Count - 1);
                 string path = Application.persistentDataPath + "/ControllerMappings/";
                 // Path check
                 if (!Directory.Exists(path))

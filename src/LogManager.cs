@@ -11,8 +11,8 @@ public class LogManager : Manager {
 	private float nextToggleTime;
 	public Color textColor = Color.black;
 	/// <summary>
-	/// Field initializer: the log panel is drawn only while the mouse is in the rightmost sixteenth
-	/// of the screen, e.g. x &gt;= 1200 on a 1280-wide screen.
+	/// Set again each OnGUI from the screen size: the log panel is drawn only while the mouse is in
+	/// the rightmost sixteenth of the screen, e.g. x &gt;= 1200 on a 1280-wide screen.
 	/// </summary>
 	private float mouseMenuX = (float)Screen.width - (float)(Screen.width / 16f);
 	/// <summary>
@@ -52,6 +52,7 @@ public class LogManager : Manager {
 	}
 	void OnGUI()
 	{	
+		mouseMenuX = (float)Screen.width - (float)(Screen.width / 16f);
 		if (Input.mousePosition.x < mouseMenuX){
 			return;
 		}
@@ -81,7 +82,7 @@ public class LogManager : Manager {
 		if (showLog)
 		{     					
 	      	GUI.color = Color.black;			
-			GUILayout.BeginScrollView(scrollPosition, false, false, GUILayout.MaxHeight(Screen.height - 40), GUILayout.ExpandHeight(false), GUILayout.Width(Screen.width + 100));
+			scrollPosition = GUILayout.BeginScrollView(scrollPosition, false, false, GUILayout.MaxHeight(Screen.height - 40), GUILayout.ExpandHeight(false), GUILayout.Width(Screen.width + 100));
 	      	GUI.color = textColor;
 			GUILayout.Label(logTxt, GUILayout.ExpandHeight(true));			
 			GUILayout.EndScrollView();

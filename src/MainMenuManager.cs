@@ -809,17 +809,15 @@ public class MainMenuManager : Manager
 			particleColor = Color.white;
 		}
 
-		if (player.selector.bgObj.particleSystem == null)
+		if (player.selector.bgObj.particleSystem != null)
 		{
-			return;
-		}
-		
-		ParticleSystem[] pslist = player.selector.bgObj.GetComponentsInChildren<ParticleSystem>();
-		foreach (ParticleSystem ps in pslist)
-		{
-			ps.startColor = particleColor;
-			ps.Stop();
-			ps.Play();
+			ParticleSystem[] pslist = player.selector.bgObj.GetComponentsInChildren<ParticleSystem>();
+			foreach (ParticleSystem ps in pslist)
+			{
+				ps.startColor = particleColor;
+				ps.Stop();
+				ps.Play();
+			}
 		}
 		
 		if (player.selector.bgObj.renderer.material == null)

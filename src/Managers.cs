@@ -75,9 +75,13 @@ public static class Managers
 				break;
 		}
 
-		// Awake2 runs for every manager each time a registration completes the set, so a manager
-		// registering afterwards triggers it again for all.
-		if (CheckAllSet() == true)
+		// Awake2 runs for every manager once a registration completes the set; a manager
+		// registering afterwards runs only its own.
+		if (allReady == true)
+		{
+			manager.Awake2();
+		}
+		else if (CheckAllSet() == true)
 		{
 			RunAllAwake2s();
 		}

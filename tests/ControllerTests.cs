@@ -41,8 +41,12 @@ public class ControllerTests : JobTest
 			if (type == LogType.Error) errors.Add(text);
 		});
 
+		// Unplugged with its in-game menu open: the menu closes and play goes on.
+		Tap(1, 7);
+		Assert.Equal(GameState.inGameMenu, Managers.gameManager.state);
 		Unplug(XBoxPad);
 		Frames(60);
+		Assert.Equal(GameState.game, Managers.gameManager.state);
 		Assert.Empty(errors);
 		Assert.Empty(Managers.controllerManager.controllers);
 		Assert.Null(Player1.GetController());
@@ -152,6 +156,27 @@ public class ControllerTests : JobTest
 	}
 
 	[Fact]
+	public void APadPluggedInAfterANetworkedOneReadsAndEditsItsOwnJoystick()
+	{
+		StartGame();
+		Frames(30);
+		Network.ClientConnect("127.0.0.2");
+		Network.ClientRPC("127.0.0.2", "CreateNetworkedPlayer", "phone");
+		Plug(XBoxPad);
+		Frames(60);
+		// Joystick 1, second in the list: O joins; Y opens the editor, O its mapping in the mapper.
+		Tap(1, 0);
+		Assert.True(Managers.controllerManager.controllers[1].active);
+		Tap(1, 3);
+		Tap(1, 0);
+		Assert.Equal(GameState.controllerMapping, Managers.gameManager.state);
+		Click("Test");
+		Input.SetKey(Button(1, 0), true);
+		Frames(2);
+		Assert.Equal(Scenes.BG, GameObject.Find("O").layer);
+	}
+
+	[Fact]
 	public void TheEditorDeletesTheSelectedMappingAndALeaves()
 	{
 		StartGame(XBoxPad);
@@ -163,6 +188,15 @@ public class ControllerTests : JobTest
 		Assert.Equal("", Text("Mapping List"));
 		// The pad has no mapping now: the alert comes up.
 		Assert.Equal(GameState.controllerMappingAlert, Managers.gameManager.state);
+		// O and U on the empty list do nothing.
+		List<string> errors = new List<string>();
+		Application.RegisterLogCallback(delegate (string text, string stack, LogType type)
+		{
+			if (type == LogType.Error) errors.Add(text);
+		});
+		Tap(1, 0, 8);
+		Tap(1, 2, 8);
+		Assert.Empty(errors);
 
 		// The empty list takes input once each 0.1 s: A is held that long.
 		Tap(1, 1, 8);
