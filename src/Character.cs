@@ -836,7 +836,6 @@ public class Character : MonoBehaviour
 			activeWeaponId = newId;
 			return;
 		}
-		if(weapons.Count == 0) return;
 		
 		//disable current weapon
 		if(activeWeaponId >= 0 && activeWeaponId < weapons.Count)

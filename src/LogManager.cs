@@ -11,10 +11,10 @@ public class LogManager : Manager {
 	private float nextToggleTime;
 	public Color textColor = Color.black;
 	/// <summary>
-	/// Set again each OnGUI from the screen size: the log panel is drawn only while the mouse is in
-	/// the rightmost sixteenth of the screen, e.g. x &gt;= 1200 on a 1280-wide screen.
+	/// Set each OnGUI from the screen size: the log panel is drawn only while the mouse is in the
+	/// rightmost sixteenth of the screen, e.g. x &gt;= 1200 on a 1280-wide screen.
 	/// </summary>
-	private float mouseMenuX = (float)Screen.width - (float)(Screen.width / 16f);
+	private float mouseMenuX;
 	/// <summary>
 	/// An infinite y scroll value is meant to start the view at the bottom of the log.
 	/// </summary>
