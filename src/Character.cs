@@ -25,7 +25,7 @@ public class Character : MonoBehaviour
 	public Transform gunHandTrans;
 	[HideInInspector] public LayerMask sceneryLayerMask;
 
-	float lastDpadY = 0;
+	float lastStick2Y = 0;
 	
 	public float health = 100;
 	[HideInInspector] public float startHealth;
@@ -989,9 +989,9 @@ public class Character : MonoBehaviour
 		if(turning != 0) SetState(PlayerState.turning, false);
 		
 		//switch weapon with stick2 down-up
-		if(Time.time > lastWeaponSwitchTime + minWeaponSwitchTime && lastDpadY == 0 && Mathf.Round(controller.stick2.y) != lastDpadY)
+		if(Time.time > lastWeaponSwitchTime + minWeaponSwitchTime && lastStick2Y == 0 && Mathf.Round(controller.stick2.y) != lastStick2Y)
 		{
-			lastDpadY = Mathf.Round(controller.stick2.y);
+			lastStick2Y = Mathf.Round(controller.stick2.y);
 			lastWeaponSwitchTime = Time.time;
 			if(controller.stick2.y > controller.stick2DeadZone)
 			{
@@ -1005,7 +1005,7 @@ public class Character : MonoBehaviour
 		
 		if(controller.stick2.y < controller.stick2DeadZone && controller.stick2.y > -controller.stick2DeadZone)
 		{
-			lastDpadY = 0.0f;
+			lastStick2Y = 0.0f;
 		}
 	}
 	

@@ -342,17 +342,17 @@ public class ControllerManager : Manager
 
 			// Names are matched exactly, so a second pad with the same name as a known one is not
 			// added.
-			bool newController = false;
+			bool alreadyListed = false;
 			foreach(Controller controller in controllers)
 			{
 				if(controller.name == newJoystickName)
 				{
-					newController = true;
+					alreadyListed = true;
 					break;
 				}
 			}
 			
-			if(newController) continue;
+			if(alreadyListed) continue;
 				
 			Controller newGameController = new Controller();
 			newGameController.name = newJoystickName;

@@ -151,16 +151,16 @@ public class ControllerMapper : MonoBehaviour
         }
 
         // check for 'unkown' controller mapping
-        string[] buttonNames = Input.GetJoystickNames();
+        string[] joystickNames = Input.GetJoystickNames();
         // With no joysticks, controllerFullName stays unset and state stays at its inspector
         // value.
-        if (buttonNames.Length < 1)
+        if (joystickNames.Length < 1)
         {
             Debug.LogWarning("No joysticks connected!");
             return;
         }
         // controllerId must index the joystick name list; an id past its end throws here.
-        controllerFullName = buttonNames[controllerId];
+        controllerFullName = joystickNames[controllerId];
 
         controllerName.text = controllerFullName;
         if (controllerName.text.Length > maxNameLength)
@@ -409,18 +409,17 @@ public class ControllerMapper : MonoBehaviour
         {
             case ControllerMapperState.chooseInput:
 
-                // True means btn is already attached, so it is removed rather than added again.
-                bool shouldAdd = false;
+                bool alreadyAttached = false;
 
                 foreach (ControllerMapperInputButtons inputBtn in activeOuyaButton.attachedInputs)
                 {
                     if (inputBtn == btn)
                     {
-                        shouldAdd = true;
+                        alreadyAttached = true;
                     }
                 }
 
-                if (!shouldAdd)
+                if (!alreadyAttached)
                 {
                     activeOuyaButton.attachedInputs.Add(btn);
                 }
@@ -902,15 +901,15 @@ public class ControllerMapper : MonoBehaviour
 
         foreach (JsonExportButton btn in map.buttons)
         {
-            foreach (ControllerMapperOuyaButtons OuyaBtn in buttons)
+            foreach (ControllerMapperOuyaButtons ouyaBtn in buttons)
             {
-                if (OuyaBtn.OuyaButtonObj.name != btn.name)
+                if (ouyaBtn.OuyaButtonObj.name != btn.name)
                 {
                     continue;
                 }
 
                 // buttons
-                foreach (int i in btn.buttonIds)
+                foreach (int buttonId in btn.buttonIds)
                 {
                     foreach (ControllerMapperInputButtons input in inputs)
                     {
@@ -921,16 +920,16 @@ public class ControllerMapper : MonoBehaviour
                             continue;
                         }
                         
-                        if (input.id == i)
+                        if (input.id == buttonId)
                         {
-                            OuyaBtn.attachedInputs.Add(input);
+                            ouyaBtn.attachedInputs.Add(input);
                             break;
                         }
                     }
                 }
 
                 // axis
-                foreach (JsonExportAxis i in btn.axisIds)
+                foreach (JsonExportAxis axis in btn.axisIds)
                 {
                     foreach (ControllerMapperInputButtons input in inputs)
                     {
@@ -939,15 +938,15 @@ public class ControllerMapper : MonoBehaviour
                             continue;
                         }
 
-                        if (input.id == i.id)
+                        if (input.id == axis.id)
                         {
-                            if (i.inverted)
+                            if (axis.inverted)
                             {
                                 // Marks the axis as inverted using the same layer rule that
                                 // SaveControllerMapping reads.
                                 input.axisInvertObj.layer = activeLayer;
                             }
-                            OuyaBtn.attachedInputs.Add(input);
+                            ouyaBtn.attachedInputs.Add(input);
                             break;
                         }
                     }

@@ -32,8 +32,8 @@ public class FireElemental : MonoBehaviour {
 
 		// The loop breaks on the first character out of range, so this list must come sorted
 		// nearest first.
-		List<Character> cA = Managers.aiManager.FindClosestCharacter(character);
-		foreach(Character curCharacter in cA){
+		List<Character> closest = Managers.aiManager.FindClosestCharacter(character);
+		foreach(Character curCharacter in closest){
 			if (Vector3.Distance(curCharacter.transform.position, transform.position) > setOnFireRange){
 				break;
 			}

@@ -378,14 +378,14 @@ public class MainMenuManager : Manager
 					SwitchMenuCharacterAnimation(player.selector);
 				}
 
-				Controller controller2 = player.GetController();
-				if (controller2 == null)
+				Controller controller = player.GetController();
+				if (controller == null)
 				{
 					continue;
 				}
 				// AI and unjoined players still get a character and animation, but no input
 				// handling.
-				if (controller2.active == false)
+				if (controller.active == false)
 				{
 					// Don't let inactive controllers pick a character
 					continue;
@@ -626,12 +626,12 @@ public class MainMenuManager : Manager
 					List<Player> controllables = Managers.playerManager.GetHumanPlayers();
 					foreach (Player controllablePlayer in controllables)
 					{
-						Controller controller2 = controllablePlayer.GetController();
-						if (controller2 == null)
+						Controller chooserController = controllablePlayer.GetController();
+						if (chooserController == null)
 						{
 							continue;
 						}
-						if (controller2.active == false)
+						if (chooserController.active == false)
 						{
 							continue;
 						}
@@ -756,25 +756,25 @@ public class MainMenuManager : Manager
 				// maxBarScale; values above the maximum make the bar longer than maxBarScale.
 				float maxHealth = 1000f;
 				float barScaleX = maxBarScale * (player.character.health / maxHealth);
-				Vector3 bar1Scale = player.selector.healthBar.localScale;
-				bar1Scale.x = barScaleX;
-				player.selector.healthBar.localScale = bar1Scale;
+				Vector3 healthBarScale = player.selector.healthBar.localScale;
+				healthBarScale.x = barScaleX;
+				player.selector.healthBar.localScale = healthBarScale;
 			}
 			if (player.selector.speedBar != null)
 			{
 				float maxSpeed = 4f;
 				float barScaleX = maxBarScale * (player.character.moveSpeed / maxSpeed);
-				Vector3 bar2Scale = player.selector.speedBar.localScale;
-				bar2Scale.x = barScaleX;
-				player.selector.speedBar.localScale = bar2Scale;
+				Vector3 speedBarScale = player.selector.speedBar.localScale;
+				speedBarScale.x = barScaleX;
+				player.selector.speedBar.localScale = speedBarScale;
 			}
 			if (player.selector.weightBar != null)
 			{
 				float maxWeight = 1f;
 				float barScaleX = maxBarScale * (player.character.baseWeight / maxWeight);
-				Vector3 bar3Scale = player.selector.weightBar.localScale;
-				bar3Scale.x = barScaleX;
-				player.selector.weightBar.localScale = bar3Scale;
+				Vector3 weightBarScale = player.selector.weightBar.localScale;
+				weightBarScale.x = barScaleX;
+				player.selector.weightBar.localScale = weightBarScale;
 			}
 			if (player.selector.nameText != null)
 			{
@@ -833,8 +833,8 @@ public class MainMenuManager : Manager
 			}
 			else if (player.selector.bgObj.particleSystem != null)
 			{
-				ParticleSystem[] pslist2 = player.selector.bgObj.GetComponentsInChildren<ParticleSystem>();
-				foreach (ParticleSystem ps in pslist2)
+				ParticleSystem[] pslist = player.selector.bgObj.GetComponentsInChildren<ParticleSystem>();
+				foreach (ParticleSystem ps in pslist)
 				{
 					ps.startColor = Color.white;
 					ps.Stop();

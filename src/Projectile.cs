@@ -199,7 +199,7 @@ public class Projectile : MonoBehaviour {
 		}
 		
 		//Use layer instead of .tag to save performance
-		int sceneryLayerName = LayerMask.NameToLayer("Scenery");
+		int sceneryLayer = LayerMask.NameToLayer("Scenery");
 		
 		for(int i=0;i<projectileExplosions.Length;i++) {
 			//Safety check (for dropping explosion in inspector)
@@ -215,11 +215,11 @@ public class Projectile : MonoBehaviour {
 				}
 				
 				// Only scenery-layer or Player-tagged colliders get explosions.
-				if(colliderObj.layer!=sceneryLayerName && colliderObj.tag!="Player") {
+				if(colliderObj.layer!=sceneryLayer && colliderObj.tag!="Player") {
 					continue;
 				}
 			
-				if(projectileExplosions[i].sceneryOnly && colliderObj.layer!=sceneryLayerName) {
+				if(projectileExplosions[i].sceneryOnly && colliderObj.layer!=sceneryLayer) {
 					continue;
 				}
 				

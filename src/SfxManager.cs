@@ -41,7 +41,7 @@ public class SfxManager : Manager {
 		// Counts sources not in freeSources, which also includes sources that are mid fade-out.
 		numOfSfxPlaying = audioSources.Count - freeSources.Count;
 		//REFRESH ANY FADE OUT AUDIO
-		bool refreshFadeoutSoures = false;
+		bool refreshFadeoutSources = false;
 		for(int i = 0; i < fadeOutSources.Count; i++){
 			// With fadeOutSpeed 1 a source at full volume reaches zero after one second; at 2 it
 			// takes half a second.
@@ -55,10 +55,10 @@ public class SfxManager : Manager {
 				// Entries are nulled rather than removed so the loop index stays valid; the nulls
 				// are swept out after the loop.
 				fadeOutSources[i] = null;
-				refreshFadeoutSoures = true;
+				refreshFadeoutSources = true;
 			}
 		}
-		if(refreshFadeoutSoures){
+		if(refreshFadeoutSources){
 			fadeOutSources.RemoveAll(item => item == null);
 		}
 		
