@@ -122,8 +122,8 @@ public static class Helper {
 	public static string RgbToHtml(Color color){
 		// Alpha is dropped; channels are rounded to 0..255 and written as lower-case hex.
 		return string.Format("#{0:X2}{1:X2}{2:X2}",
-		(int) Mathf.Round((float)(color.r)*255.0F), 
-		(int) Mathf.Round((float)(color.g)*255.0F), 
-		(int) Mathf.Round((float)(color.b)*255.0F)).ToLower();
+		(int) Mathf.Round(color.r*255.0F), 
+		(int) Mathf.Round(color.g*255.0F), 
+		(int) Mathf.Round(color.b*255.0F)).ToLower();
 	}
 }

@@ -80,7 +80,7 @@ public class LightningBolt : Projectile {
 
 		// Only do explosion and find lightning bolt target once
 		if (!running){
-			if (!Physics.Raycast(startPos, creator.transform.forward, out hit, float.PositiveInfinity, (int)sceneryLayer)){
+			if (!Physics.Raycast(startPos, creator.transform.forward, out hit, float.PositiveInfinity, sceneryLayer)){
 				gameObject.SetActive(false);
 				Debug.Log("No scenery hit!");
 				return;
@@ -123,15 +123,15 @@ public class LightningBolt : Projectile {
 		Vector3 offset;
 		
 		for (int i = 0; i < numParticles; i++){
-			position = Vector3.Lerp(Vector3.zero, calcVec, ((float)i)/((float)numParticles));
+			position = Vector3.Lerp(Vector3.zero, calcVec, (float)i/numParticles);
 			offset = new Vector3(noise.Noise(timex + position.x, timex + position.y, timex + position.z), noise.Noise(timey + position.x, timey + position.y, timey + position.z), noise.Noise(timez + position.x, timez + position.y, timez + position.z));
-			position += offset * scale * ((float)i * oneOverZigs);
+			position += offset * scale * (i * oneOverZigs);
 			pSystem.Emit(position, Vector3.zero, particleScale, lifeTime, Color.white);
 		}
 		
 		
 		// Check lightning bolt damage
-		hits = Physics.RaycastAll(startPos, offsetVec, offsetVec.magnitude, (int)characterLayer);
+		hits = Physics.RaycastAll(startPos, offsetVec, offsetVec.magnitude, characterLayer);
 		int numKills = 0;
 		Character character;
 		foreach(RaycastHit hit in hits){

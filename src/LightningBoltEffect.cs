@@ -62,7 +62,7 @@ public class LightningBoltEffect : MonoBehaviour
             Vector3 offset = new Vector3(noise.Noise(timeX + position.x, timeX + position.y, timeX + position.z),noise.Noise(timeY + position.x, timeY + position.y, timeY + position.z),noise.Noise(timeZ + position.x, timeZ + position.y, timeZ + position.z));
             // The offset grows along the bolt: the first particle stays at the origin, and with
             // 100 particles the last moves 0.99 of the full noise offset.
-            position += (offset * scale * ((float)i * divider));
+            position += (offset * scale * (i * divider));
             pSystem.Emit(position, Vector3.zero, particleScale, lifeTime, Color.white);
         }
     }

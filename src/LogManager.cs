@@ -52,7 +52,7 @@ public class LogManager : Manager {
 	}
 	void OnGUI()
 	{	
-		mouseMenuX = (float)Screen.width - (float)(Screen.width / 16f);
+		mouseMenuX = Screen.width - Screen.width / 16f;
 		if (Input.mousePosition.x < mouseMenuX){
 			return;
 		}

@@ -330,7 +330,7 @@ public class Weapon : MonoBehaviour {
 	public float AmmoPercent (){		
 		if(startingAmmo <= 0){ return 0; }	
 		// Returns 0 to 100; 25 of 100 rounds gives 25.
-		return ((float)ammo / (float)startingAmmo) * 100;
+		return ((float)ammo / startingAmmo) * 100;
 	}
 	
 	public float GetMaxRange (){
