@@ -338,20 +338,20 @@ public static class Scenes
 
 	static PlayerSelector Selector(GameObject screen, int i)
 	{
-		string n = " " + (i + 1);
-		GameObject slot = Make("Slot" + n, screen, new Vector3(-4.5f + 3 * i, 0, 0));
+		string suffix = " " + (i + 1);
+		GameObject slot = Make("Slot" + suffix, screen, new Vector3(-4.5f + 3 * i, 0, 0));
 		PlayerSelector selector = new PlayerSelector();
 		selector.characterObjId = i % 2;
-		selector.characterPos = Make("Character Pos" + n, slot, Vector3.zero).transform;
-		selector.healthBar = Bar("Health Bar" + n, slot, -1.6f);
-		selector.speedBar = Bar("Speed Bar" + n, slot, -1.8f);
-		selector.weightBar = Bar("Weight Bar" + n, slot, -2);
-		selector.controllerText = Text("Controller Text" + n, slot, new Vector3(0, 2.2f, 0), "");
-		selector.nameText = Text("Name Text" + n, slot, new Vector3(0, -1.2f, 0), "");
-		selector.bgObj = Make("Flag" + n, slot, new Vector3(0, 1, 1));
+		selector.characterPos = Make("Character Pos" + suffix, slot, Vector3.zero).transform;
+		selector.healthBar = Bar("Health Bar" + suffix, slot, -1.6f);
+		selector.speedBar = Bar("Speed Bar" + suffix, slot, -1.8f);
+		selector.weightBar = Bar("Weight Bar" + suffix, slot, -2);
+		selector.controllerText = Text("Controller Text" + suffix, slot, new Vector3(0, 2.2f, 0), "");
+		selector.nameText = Text("Name Text" + suffix, slot, new Vector3(0, -1.2f, 0), "");
+		selector.bgObj = Make("Flag" + suffix, slot, new Vector3(0, 1, 1));
 		Show(selector.bgObj, Mat("Flag", "_Color", "_Sc"));
 		selector.bgObj.AddComponent<ParticleSystem>();
-		selector.playerSelectParticles = Make("Select Particles" + n, slot, Vector3.zero).AddComponent<ParticleSystem>();
+		selector.playerSelectParticles = Make("Select Particles" + suffix, slot, Vector3.zero).AddComponent<ParticleSystem>();
 		selector.playerSelectParticles.playOnAwake = false;
 		OneShot(selector.playerSelectParticles, 0.5f);
 		return selector;

@@ -109,7 +109,7 @@ public class ScriptPlayer
 				break;
 			case "press":
 			case "release":
-				Input.SetKey((KeyCode)(350 + (int.Parse(a[0]) - 1) * 20 + int.Parse(a[1])), step.verb == "press");
+				Input.SetKey((KeyCode)((int)KeyCode.Joystick1Button0 + (int.Parse(a[0]) - 1) * 20 + int.Parse(a[1])), step.verb == "press");
 				break;
 			case "axis":
 				Input.SetAxis("Joy" + a[0] + " Axis " + a[1], float.Parse(a[2], CultureInfo.InvariantCulture));

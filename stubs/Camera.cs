@@ -26,7 +26,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (Camera c in (Camera[])FindObjectsOfType(typeof(Camera)))
+				foreach (Camera c in FindObjectsOfType(typeof(Camera)))
 					if (c.enabled && c.gameObject.tag == "MainCamera") return c;
 				return null;
 			}

@@ -313,8 +313,7 @@ namespace UnityEngine
 			ParameterInfo[] ps = m.GetParameters();
 			object[] args = null;
 			if (ps.Length == 1) args = new object[] { arg != null || !ps[0].ParameterType.IsValueType ? arg : Activator.CreateInstance(ps[0].ParameterType) };
-			object result = Invoke(b, m, args);
-			IEnumerator routine = result as IEnumerator;
+			IEnumerator routine = Invoke(b, m, args) as IEnumerator;
 			if (routine != null) b.StartCoroutine(routine);
 			return true;
 		}

@@ -71,7 +71,7 @@ public abstract class GameTest : IDisposable
 
 	protected static KeyCode Button(int pad, int button)
 	{
-		return (KeyCode)(350 + (pad - 1) * 20 + button);
+		return (KeyCode)((int)KeyCode.Joystick1Button0 + (pad - 1) * 20 + button);
 	}
 
 	/// <summary>

@@ -79,7 +79,7 @@ public abstract class JobTest : GameTest
 	protected static int Count(string objectName)
 	{
 		int n = 0;
-		foreach (GameObject go in (GameObject[])Object.FindObjectsOfType(typeof(GameObject))) if (go.name == objectName) n++;
+		foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject))) if (go.name == objectName) n++;
 		return n;
 	}
 }
