@@ -234,7 +234,8 @@ public class ControllerMapperEditor : MonoBehaviour
         }
 
 
-        // With an empty list, Clamp(x, 0, -1) returns 0, which is still out of range for mappings.
+        // With an empty list, Clamp(x, 0, -1) gives 0 for a negative x and -1 otherwise; neither is in
+        // range for mappings.
         currentlySelectedId = Mathf.Clamp(currentlySelectedId, 0, mappings.Count - 1);
 
         if (currentlySelectedId != previousId)
